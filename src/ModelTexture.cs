@@ -77,6 +77,8 @@ public class ModelTexture : MonoBehaviour
 	
 	public void GenerateMargins()
 	{	
+		// Each main screen has its own settings object; this one outlives the scene it came from.
+		settingsScript = GameObject.Find("_Settings").GetComponent<SettingsControl>();
 		//first let's ensure all faces are fully visible
 		for ( var i=0; i<tris.Length; i++)
 		{

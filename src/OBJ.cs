@@ -131,10 +131,8 @@ public class OBJ : MonoBehaviour {
 				}
 			}
 			
-			// sometimes you get an extra space at the end - but not nice to spec, so have to remove it
-			if(curLine.Length > 3 && curLine.Substring(curLine.Length-2,1) == " "){
-				curLine  = curLine.Substring(0, curLine.Length-2);
-			}	
+			// sometimes you get an extra space at the end - but not nice to spec, so have to remove it (with a "\r")
+			curLine = curLine.TrimEnd();
 			
 			// check for comments
 			if(curLine.IndexOf("#") != -1){

@@ -34,7 +34,7 @@ public class ObjectLoadDialog : MonoBehaviour {
 		
 		// The default model sits in the folder above the data folder and is shown before the user
 		// picks anything.
-		objLoader.objPath = FileStuff.GetParentDirectory(Application.dataPath) + "DefaultModel.obj";
+		objLoader.objPath = FileStuff.GetParentDirectory(Application.dataPath) + "/DefaultModel.obj";
 		
 		objLoader.Load (objLoader.objPath);
 		

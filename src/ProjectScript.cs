@@ -4,6 +4,7 @@ using System;
 using System.IO;
 using System.Diagnostics;
 using System.Collections.Generic;
+using Debug = UnityEngine.Debug;
 
 public class ProjectScript : MonoBehaviour {
 
@@ -171,6 +172,7 @@ public class ProjectScript : MonoBehaviour {
 		snapshotCamera.camera.fieldOfView = fov;
 
 		//we will pre-create the Margins planes here
+		texScript.InitializeMeshes();
 		texScript.GenerateMargins();
 
 
@@ -379,10 +381,11 @@ public class ProjectScript : MonoBehaviour {
 				GUI.Label(new Rect(125, 30, 100, 20), "Size:");
 			}
 			
-			// The FOV is pushed every GUI call even in orthographic mode, so both cameras always
-			// agree.
+			// The FOV and size are pushed every GUI call, so both cameras always agree.
 			camera.fieldOfView = fov;
 			snapshotCamera.camera.fieldOfView = fov;
+			camera.orthographicSize = orthoSize;
+			snapshotCamera.camera.orthographicSize = orthoSize;
 			
 			if(settingsScript.isPro == true)
 			{

@@ -28,7 +28,7 @@ public class TextureLoadDialog : MonoBehaviour {
 		settingsScript = GameObject.Find("_Settings").GetComponent<SettingsControl>();
 		modelTexture = GameObject.Find("ModelTexture").GetComponent<ModelTexture>();
 		texLoader = GameObject.Find ("TEX").GetComponent<TEX>();
-		texLoader.texPath = FileStuff.GetParentDirectory(Application.dataPath)+"DefaultTexture.png";
+		texLoader.texPath = FileStuff.GetParentDirectory(Application.dataPath)+"/DefaultTexture.png";
 		currentDirectory = settingsScript.lastLoadedDirectory;
 		dirs = FileStuff.GetDirectories (currentDirectory);
 		files = FileStuff.GetFiles (currentDirectory);
