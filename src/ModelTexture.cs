@@ -302,8 +302,8 @@ public class ModelTexture : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Removes the layer and destroys its object. If it was current, the selection steps down one;
-	/// either way it is clamped to the last remaining index.
+	/// Removes the layer and destroys its object. If it was current, the selection steps down one
+	/// (from layer 0 it stays); either way it is clamped to the last remaining index.
 	/// </summary>
 	public void RemoveSnapshot(int snapshotIndex, bool rebuild)
 	{
@@ -331,9 +331,9 @@ public class ModelTexture : MonoBehaviour
 			snapshots[j] = newSnaps[j];
 		}
 		
-		// Removing layer 0 while it is current leaves currentSnapshot at -1 until the clamp; with
-		// no layers left the clamp also gives -1.
-		if ( snapshotIndex == currentSnapshot )
+		// Removing layer 0 while it is current keeps the selection at 0, the layer that moved down;
+		// with no layers left the clamp gives -1.
+		if ( snapshotIndex == currentSnapshot && currentSnapshot > 0 )
 		{
 			currentSnapshot--;
 		}

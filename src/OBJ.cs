@@ -131,13 +131,13 @@ public class OBJ : MonoBehaviour {
 				}
 			}
 			
-			// sometimes you get an extra space at the end - but not nice to spec, so have to remove it (with a "\r")
-			curLine = curLine.TrimEnd();
-			
 			// check for comments
 			if(curLine.IndexOf("#") != -1){
 				curLine = curLine.Substring(0, curLine.IndexOf("#"));
 			}
+			
+			// sometimes you get an extra space at the end - but not nice to spec, so have to remove it (with a "\r")
+			curLine = curLine.TrimEnd();
 			
 			string[] splitLine = curLine.Split(" ".ToCharArray());
 			
