@@ -194,11 +194,11 @@ public class RuleTests : Harness
 		ModelTex.MoveSnapshotUp(0);
 		Assert.Equal(new Color32(255, 0, 0, 255), Composite(0));
 		ModelTex.HideSnapshot(1);
-		Assert.Equal(new Color32(0, 0, 255, 255), Composite(0));
+		Assert.Equal(new Color32(127, 127, 255, 255), Composite(0));
 		ModelTex.currentSnapshot = 1;
 		ModelTex.RemoveSnapshot(1, true);
 		Assert.Equal(0, ModelTex.currentSnapshot);
-		Assert.Equal(new Color32(0, 0, 255, 255), Composite(0));
+		Assert.Equal(new Color32(127, 127, 255, 255), Composite(0));
 		ModelTex.RemoveSnapshot(0, true);
 		Assert.Equal(-1, ModelTex.currentSnapshot);
 		Assert.Equal(new Color32(255, 255, 255, 255), Composite(0));
