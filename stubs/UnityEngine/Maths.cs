@@ -33,8 +33,6 @@ namespace UnityEngine
 				return m > 1e-5f ? this * (1 / m) : new Vector3(0, 0, 0);
 			}
 		}
-
-		public override string ToString() { return "(" + x + ", " + y + ", " + z + ")"; }
 	}
 
 	public struct Vector4
