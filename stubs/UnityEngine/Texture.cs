@@ -66,6 +66,12 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>Where pixel i lies in a picture file's RGBA bytes, whose rows run from the top.</summary>
+		private int FileOffset(int i)
+		{
+			return ((height - 1 - i / width) * width + i % width) * 4;
+		}
+
 		/// <summary>PNG becomes ARGB32 and JPEG RGB24; data that is no picture gives false.</summary>
 		public bool LoadImage(byte[] data)
 		{
@@ -85,7 +91,7 @@ namespace UnityEngine
 			byte[] d = img.Data;
 			for (int i = 0; i < pixels.Length; i++)
 			{
-				int s = ((height - 1 - i / width) * width + i % width) * 4;
+				int s = FileOffset(i);
 				pixels[i] = new Color32(d[s], d[s + 1], d[s + 2], d[s + 3]);
 			}
 			return true;
@@ -96,7 +102,7 @@ namespace UnityEngine
 			byte[] d = new byte[pixels.Length * 4];
 			for (int i = 0; i < pixels.Length; i++)
 			{
-				int s = ((height - 1 - i / width) * width + i % width) * 4;
+				int s = FileOffset(i);
 				d[s] = pixels[i].r;
 				d[s + 1] = pixels[i].g;
 				d[s + 2] = pixels[i].b;
