@@ -42,7 +42,7 @@ public class GeometryBuffer{
 	
 	public void PushObject(string name){
 		// if empty, delete and reset
-		if(isEmpty){
+		if(current.allFaces.Count == 0){
 			objects.Remove(current);
 		}
 		ObjectData newObj = new ObjectData();
@@ -131,8 +131,8 @@ public class GeometryBuffer{
 		
 		// scale bounds 
 		
-		Vector3 savedMax = new Vector3(-9999,-9999,-9999);
-		Vector3 savedMin = new Vector3(9999,9999,9999);
+		Vector3 savedMax = new Vector3(float.MinValue,float.MinValue,float.MinValue);
+		Vector3 savedMin = new Vector3(float.MaxValue,float.MaxValue,float.MaxValue);
 		
 		for( int i = 0; i < vertices.Count; i++){
 			if(vertices[i].x > savedMax.x){
@@ -220,10 +220,11 @@ public class GeometryBuffer{
 				submesh[i] = i;  //sequential, remember this is the original triangles in the order read
 			}
 				
-			// Integer division, so Ceil has nothing to round. 70000 corners give 1 + 1 = 2 pieces
-			// of 65001 and 4999. 65001 is a multiple of 3, so no triangle is split across pieces,
-			// and each piece stays under the 16-bit index limit of Unity meshes.
-			int numSubs = 1 + (int)Mathf.Ceil( submesh.Length/65001 );
+			// One piece per started 65001 corners, and at least one. 70000 corners give 1 + 1 = 2
+			// pieces of 65001 and 4999; 65001 corners give one. 65001 is a multiple of 3, so no
+			// triangle is split across pieces, and each piece stays under the 16-bit index limit
+			// of Unity meshes.
+			int numSubs = 1 + (submesh.Length-1)/65001;
 			Debug.Log("DECIDED MESH COUNT SHOULD BE " + numSubs );
 			
 			// now, split into submeshe - keeping triangles as is, as the original relationship is implicit

@@ -488,19 +488,18 @@ public class ModelTexture : MonoBehaviour
 				//now we need to decide whether or not we should use the pixel, depending on settings either the lower or upper pixel may win out
 				if (!snapshots[j].hidden)
 				{
-					// A fully transparent lower pixel is never painted over, but the depth and
-					// normal fade bands below can switch usePixel back on.
+					// A fully transparent lower pixel is never painted over.
 					if ( thisPixel.a == 0 ) usePixel = false;
 				
 					//depth culling
 					if ( snapshots[j].cullDepth )
 					{
-						if ( snapshots[j].depthTextureA[i] > snapshots[j].maxDepth )
+						if ( snapshots[j].depthTextureA[i] > snapshots[j].maxDepth && snapshots[j].depthTextureA[i] >= snapshots[j].maxDepth + snapshots[j].depthFade )
 						{	usePixel = false;	}
 						if ( snapshots[j].depthTextureA[i] < snapshots[j].minDepth )
 						{	usePixel = false;	}
 					
-						// Inside the fade band just past maxDepth the texel is reinstated and its
+						// Inside the fade band just past maxDepth the texel is kept and its
 						// weight falls linearly from 1 at maxDepth toward 0 at maxDepth+depthFade;
 						// with depthFade 0.1, a depth 0.05 past the limit gives 1-0.05*10 = 0.5.
 						if ( snapshots[j].depthTextureA[i] >= snapshots[j].maxDepth && snapshots[j].depthTextureA[i] < snapshots[j].maxDepth + snapshots[j].depthFade )
@@ -508,27 +507,24 @@ public class ModelTexture : MonoBehaviour
 							depthFactor = snapshots[j].depthTextureA[i] - snapshots[j].maxDepth;
 							depthFactor *= -depthMaxFactor;
 							depthFactor++;
-							usePixel = true;
 						}
 					}
 				
 					//normals culling
 					if ( snapshots[j].cullNormals )
 					{
-						if ( snapshots[j].normalTexture[i] > snapshots[j].maxNormal )
+						if ( snapshots[j].normalTexture[i] > snapshots[j].maxNormal && snapshots[j].normalTexture[i] >= snapshots[j].maxNormal + snapshots[j].normalFade )
 						{	usePixel = false;	}
 						if ( snapshots[j].normalTexture[i] < snapshots[j].minNormal )
 						{	usePixel = false;	}
 						
 						// Same linear fade for normals: with normalFade 0.2 and a value 0.1 above
-						// maxNormal the factor is 1-0.1*5 = 0.5. Because this runs after the
-						// min/max tests it overrides their rejection.
+						// maxNormal the factor is 1-0.1*5 = 0.5.
 						if ( snapshots[j].normalTexture[i] >= snapshots[j].maxNormal && snapshots[j].normalTexture[i] < snapshots[j].maxNormal + snapshots[j].normalFade )
 						{
 							normalFactor = snapshots[j].normalTexture[i] - snapshots[j].maxNormal;
 							normalFactor *= -normalMaxFactor;
 							normalFactor++;
-							usePixel = true;
 						}
 					}
 				
@@ -636,7 +632,10 @@ public class ModelTexture : MonoBehaviour
 	{
 		
 		//take the screen shot from the UV cam perspective
-		snapshots[currentSnapshot].snapshotTexture = projectScript.TakeSnapshotTexture();
+		// The capture texture is reused by the next snapshot, so each layer keeps a copy of its own.
+		Stexture2D capture = new Stexture2D(settingsScript.snapshotResolution, settingsScript.snapshotResolution);
+		capture.CopyFromTexture(projectScript.TakeSnapshotTexture());
+		snapshots[currentSnapshot].snapshotTexture = capture.AsTexture();
 		MakeIcon(snapshots[currentSnapshot].snapshotTexture, snapshots[currentSnapshot].iconTex);
 		
 		if ( projectScript.debugYo )
@@ -863,9 +862,9 @@ public class ModelTexture : MonoBehaviour
 		furthest -= nearest;
 		nearest = 0;
 		// Depths are shifted so the nearest is 0 and scaled so the furthest is 1; for depths 2 to
-		// 6, a vertex at 4 maps to 0.5. If all kept depths are equal, furthest is 0 and this
-		// divides by zero.
-		float norma = 1.0f / furthest;
+		// 6, a vertex at 4 maps to 0.5. If all kept depths are equal, furthest is 0 and they all
+		// stay 0.
+		float norma = ( furthest > 0 ) ? 1.0f / furthest : 1.0f;
 		
 		Color untouched;
 		untouched = new Color();
@@ -916,7 +915,7 @@ public class ModelTexture : MonoBehaviour
 	{
 		// Determine how many meshes need to be created.  The maximum number of vertices
 		// allowed for any given Mesh object is 65536/65535 + 1 for local mesh
-		int meshCount = 1 + (int) (Mathf.Ceil( (float)(triArray.Length/65001) ));
+		int meshCount = 1 + (triArray.Length-1)/65001;
 		
 		// Create the new mesh objects
 		var splitMeshes = new UnityEngine.Mesh[meshCount];
@@ -1222,6 +1221,11 @@ public class ModelTexture : MonoBehaviour
 					
 					if ( projectScript.debugYo)
 					{
+						for ( var j=0; j<tempStex.colours.Length; j++)
+						{
+							tempStex.colours[j] = new Color(snapshots[currentSnapshot].normalTexture[j], snapshots[currentSnapshot].normalTexture[j], snapshots[currentSnapshot].normalTexture[j], 1.0f);
+						}
+						
 						GameObject.Find("05NORMALMASK").renderer.material.mainTexture = tempStex.AsTexture();
 					}
 					

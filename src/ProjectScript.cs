@@ -1350,7 +1350,13 @@ public class ProjectScript : MonoBehaviour {
 			proc.StartInfo.Arguments = '"' + settingsScript.snapshotPath + "/ActiveSnapshot.png" + '"';
 			proc.StartInfo.Arguments = FileStuff.ReplaceAllSlashes(proc.StartInfo.Arguments, "/");
 			
-			result = proc.Start();
+			try
+			{
+				result = proc.Start();
+			}
+			catch(System.ComponentModel.Win32Exception)
+			{
+			}
 			
 			if(result == true)
 			{
@@ -1420,7 +1426,10 @@ public class ProjectScript : MonoBehaviour {
 			SetRenderersOn();
 			
 			
+			// The replaced picture belongs to this layer alone.
+			Destroy(texScript.snapshots[texScript.currentSnapshot].snapshotTexture);
 			texScript.snapshots[texScript.currentSnapshot].snapshotTexture = www.texture;
+			texScript.MakeIcon(texScript.snapshots[texScript.currentSnapshot].snapshotTexture, texScript.snapshots[texScript.currentSnapshot].iconTex);
 			
 			// The outermost one-pixel border is made transparent. With clamp wrapping, UVs outside
 			// 0..1 sample the edge pixels, so areas outside the snapshot receive nothing instead
@@ -1454,8 +1463,6 @@ public class ProjectScript : MonoBehaviour {
 				child.renderer.material.mainTexture = texScript.snapshots[texScript.currentSnapshot].snapshotTexture;
 			}
 			
-			texScript.MakeIcon(www.texture, texScript.snapshots[texScript.currentSnapshot].iconTex);
-			
 			// After five frames Update reads the UV render into the current snapshot's projected
 			// texture, with actionState set to "loading" by the caller.
 			waitFrames = 5;
@@ -1463,6 +1470,9 @@ public class ProjectScript : MonoBehaviour {
 		else
 		{
 			Debug.Log("Error loading snapshot: " + www.error);
+			// Back to waiting for the next change of the file.
+			SetRenderersOff();
+			actionState = "editing";
 		}
 
 		// Disposed on both success and error paths.

@@ -125,13 +125,15 @@ public class RuleTests : Harness
 		s.minDepth = 0.1f;
 		s.maxDepth = 0.5f;
 		s.depthFade = 0.2f;
-		float[] depths = { 0.05f, 0.3f, 0.6f, 0.8f };
-		for (int i = 0; i < 4; i++) s.depthTextureA[i] = depths[i];
+		// texel 7: past the depth limit, inside the normal fade band, so the depth cull holds
+		float[] depths = { 0.05f, 0.3f, 0.6f, 0.8f, 0.3f, 0.3f, 0.3f, 0.8f };
+		for (int i = 0; i < depths.Length; i++) s.depthTextureA[i] = depths[i];
 		s.cullNormals = true;
 		s.maxNormal = 0.5f;
 		s.normalFade = 0.5f;
 		s.normalTexture[5] = 0.75f;
 		s.normalTexture[6] = 1;
+		s.normalTexture[7] = 0.75f;
 		ModelTex.BuildSnapshots(0);
 		Assert.Equal(new Color32(255, 255, 255, 255), Composite(0));
 		Assert.Equal(new Color32(255, 0, 0, 255), Composite(1));
@@ -139,6 +141,7 @@ public class RuleTests : Harness
 		Assert.Equal(new Color32(255, 255, 255, 255), Composite(3));
 		Assert.Equal(new Color32(255, 128, 128, 255), Composite(5));
 		Assert.Equal(new Color32(255, 255, 255, 255), Composite(6));
+		Assert.Equal(new Color32(255, 255, 255, 255), Composite(7));
 	}
 
 	[Fact]
@@ -209,11 +212,17 @@ public class RuleTests : Harness
 	{
 		SnapshotScript s = MainWithLayer();
 		Click("Cancel");
+		// a later snapshot sees another picture; the first layer keeps its own
+		Project.snapshotCamera.camera.backgroundColor = Blue;
+		Snapshot();
+		Click("Cancel");
 		string path = Path.Combine(dir, "ActiveSnapshot.png");
 		File.Delete(path);
-		Click("Edit");
+		Click(Index("Edit", Index("Snapshot_1")));
 		Frames(5);
-		Assert.True(File.Exists(path));
+		Texture2D saved = new Texture2D(2, 2);
+		Assert.True(saved.LoadImage(File.ReadAllBytes(path)));
+		Assert.Equal(new Color32(128, 128, 128, 255), (Color32)saved.GetPixel(10, 10));
 		Assert.Equal("ready", Project.actionState);
 		Assert.Same(s, ModelTex.snapshots[0]);
 		Assert.NotNull(GameObject.Find("Mesh_UVlayout"));
@@ -250,6 +259,15 @@ public class RuleTests : Harness
 		Find<MeshScript>("Cube").selected = false;
 		s = Snapshot();
 		Assert.All(s.uvspaceverts, v => Assert.Equal(-1, v.x));
+	}
+
+	[Fact]
+	public void AFaceSquareToTheCameraGetsDepthsThatAreNumbers()
+	{
+		LoadObj("v 0 0 0\nv 1 0 0\nv 1 1 0\nv 0 1 0\nvt 0 0\nvt 1 0\nvt 1 1\nvt 0 1\nf 1/1 2/2 3/3 4/4\n");
+		ToMain();
+		Snapshot();
+		Assert.All(ModelTex.depthColor, c => Assert.False(float.IsNaN(c.r)));
 	}
 
 	[Fact]
