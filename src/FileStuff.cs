@@ -42,18 +42,11 @@ public static class FileStuff
 	}
 	public static string[] GetDirectories(string thePath)
 	{
-		string[] directories;
-		
-		directories = Directory.GetDirectories(thePath);
-		
-		return directories;
+		return Directory.GetDirectories(thePath);
 	}
 	public static string[] GetFiles(string thePath)
 	{
-		string[] files;
-		
-		files = Directory.GetFiles(thePath);
-		return files;
+		return Directory.GetFiles(thePath);
 	}
 	public static string[] shortenPaths(string[] thePaths)
 	{
@@ -103,11 +96,8 @@ public static class FileStuff
 	}
 	public static string GetParentDirectory(string thePath)
 	{
-
-		DirectoryInfo info;
-		info = new DirectoryInfo(thePath);
 		// Parent is null for a root such as "C:\", which throws here.
-		return info.Parent.FullName;
+		return new DirectoryInfo(thePath).Parent.FullName;
 	}
 	/// <summary>
 	/// Each slash becomes the whole replacement string, e.g. "a/b\c" with "_" gives "a_b_c".

@@ -135,9 +135,6 @@ public class ModelTexture : MonoBehaviour
 			builtMargins = false;
 		
 			Color pix;
-			pix = new Color();
-		
-			pix.a = 0;
 	
 			for (var x=0; x<width; x++)
 			{
@@ -201,9 +198,6 @@ public class ModelTexture : MonoBehaviour
 		builtMargins = false;
 		
 		Color pix;
-		pix = new Color();
-		
-		pix.a = 0;
 		
 		for (var x=0; x<width; x++)
 		{
@@ -437,9 +431,7 @@ public class ModelTexture : MonoBehaviour
 		}
 		
 		Color thisPixel;
-		thisPixel = new Color();
 		Color thisProjection;
-		thisProjection = new Color();
 		
 		bool usePixel = true;
 		
@@ -471,8 +463,8 @@ public class ModelTexture : MonoBehaviour
 			{
 				//choose the lower pixel to operate on
 				
-				thisPixel = (Color)stexComplete.colours[i];
-				thisProjection = (Color)snapshots[j].projectedTexture.colours[i];
+				thisPixel = stexComplete.colours[i];
+				thisProjection = snapshots[j].projectedTexture.colours[i];
 				
 				x++;
 				if ( x == stexComplete.width )

@@ -432,7 +432,7 @@ public class ProjectScript : MonoBehaviour {
 			// skipped without a message.
 			if(texScript.texComplete.format == TextureFormat.ARGB32 || texScript.texComplete.format == TextureFormat.RGB24)
 			{
-				Texture2D theWriteTex = (Texture2D)texScript.texComplete;
+				Texture2D theWriteTex = texScript.texComplete;
 				byte[] theWriteBytes = theWriteTex.EncodeToPNG();
 				
 				MonoBehaviour.print(GetParentDirectory(settingsScript.snapshotPath) + "/OutputTexture.png");
@@ -1287,8 +1287,7 @@ public class ProjectScript : MonoBehaviour {
 		{
 			for(int y = 0; y < texScript.height; y ++)
 			{
-				float tempDepth = renderedTexture.GetPixel(y,x).r;
-				returnDepths[i] = tempDepth;
+				returnDepths[i] = renderedTexture.GetPixel(y,x).r;
 				i ++;
 			}
 		}
@@ -1385,8 +1384,6 @@ public class ProjectScript : MonoBehaviour {
 		byte[] encodedTex = theTexture.EncodeToPNG();
 		string path = settingsScript.snapshotPath + "/ActiveSnapshot.png";
 		
-		path = settingsScript.snapshotPath + "/ActiveSnapshot.png";
-		
 		MonoBehaviour.print("writing :" + path);
 		System.IO.File.WriteAllBytes(path, encodedTex);
 	}
@@ -1397,8 +1394,6 @@ public class ProjectScript : MonoBehaviour {
 		byte[] encodedTex = theTexture.EncodeToPNG();
 		string path = settingsScript.snapshotPath + "/ActiveSnapshotLighting.png";
 		
-		path = settingsScript.snapshotPath + "/ActiveSnapshotLighting.png";
-		
 		MonoBehaviour.print("writing :" + path);
 		System.IO.File.WriteAllBytes(path, encodedTex);
 	}
@@ -1406,7 +1401,6 @@ public class ProjectScript : MonoBehaviour {
 	private void LoadSnapshot()
 	{
 		string path = "file://" + settingsScript.snapshotPath + "/ActiveSnapshot.png";
-		path = "file://" + settingsScript.snapshotPath + "/ActiveSnapshot.png";
 		path = FileStuff.ReplaceAllSlashes(path, "/");
 		Debug.Log("Loading: " + path);
 		Debug.Log("snapshotPath is: " + settingsScript.snapshotPath);
