@@ -146,12 +146,12 @@ public class OBJ : MonoBehaviour {
 			// "g" groups are ignored, so only "o" starts a new mesh object. Unknown keywords fall
 			// through.
 			switch(splitLine[0]){
-				case "o":
+				case O:
 					buffer.PushObject( (splitLine[1]).Trim() );
 					break;
-				case "g":
+				case G:
 					break;
-				case "v":
+				case V:
 					buffer.PushVertex(
 						new Vector3( MakeFloat( splitLine[1] )*xScalar, 
 									MakeFloat( splitLine[2] )*yScalar,
@@ -159,14 +159,14 @@ public class OBJ : MonoBehaviour {
 						)	
 					);
 					break;
-				case "vt":  //uv
+				case VT:  //uv
 					// UVs are not flipped; only positions and normals follow the axis flips.
 					buffer.PushUV( new Vector2( MakeFloat(splitLine[1]), MakeFloat(splitLine[2])  )  );
 					break;
-				case "vn":  // normals
+				case VN:  // normals
 					buffer.PushNormal( new Vector3( MakeFloat(splitLine[1])*xScalar, MakeFloat(splitLine[2])*yScalar, MakeFloat(splitLine[3])*zScalar )  );
 					break;
-				case "f":
+				case F:
 					int theOrder = 0;
 					if(splitLine.Length>4){
 						buffer.triangulated = true;

@@ -850,13 +850,13 @@ public class ProjectScript : MonoBehaviour {
 					if(texScript.snapshots.Length > 0)
 					{
 						if(GUI.Button(
-							new Rect(60, columns*70 + 20, 20, 20),
+							new Rect(60, columns*HEIGHT + 20, 20, 20),
 							"/\\"))
 						{
 							texScript.MoveSnapshotUp(i);
 						}
 						if(GUI.Button(
-							new Rect(60, columns * 70 + 40, 20, 20),
+							new Rect(60, columns * HEIGHT + 40, 20, 20),
 							"\\/"))
 						{
 							texScript.MoveSnapshotDown(i);
@@ -916,10 +916,10 @@ public class ProjectScript : MonoBehaviour {
 			
 			//add mesh option
 			GUI.DrawTexture(
-				new Rect(5, columns*70, 60, 60),
+				new Rect(5, columns*HEIGHT, 60, 60),
 				texScript.baseIcon);
 			
-			GUI.Label(new Rect(70, columns*70, 200, 40), "Base Texture");
+			GUI.Label(new Rect(70, columns*HEIGHT, 200, 40), "Base Texture");
 			
 			bool NoSnapshots = false;
 			if(texScript.snapshots != null)
@@ -937,7 +937,7 @@ public class ProjectScript : MonoBehaviour {
 			if(NoSnapshots == true)
 			{
 				if (GUI.Button(
-					new Rect(70, columns*70 + 20, 80, 20),
+					new Rect(70, columns*HEIGHT + 20, 80, 20),
 					"Change"))
 				{
 					Application.LoadLevel("texLoad");
