@@ -919,7 +919,7 @@ public class ModelTexture : MonoBehaviour
 		Color[] newColours;
 		
 		
-		int extraferi = 0;
+		int allSoFar = 0;
 		int toadd = 0;
 
 		
@@ -929,7 +929,7 @@ public class ModelTexture : MonoBehaviour
 			if ( i == (meshCount-1) )
 			{
 				//at the last split
-				toadd = triArray.Length - extraferi;
+				toadd = triArray.Length - allSoFar;
 			}
 			else
 			{
@@ -947,13 +947,13 @@ public class ModelTexture : MonoBehaviour
 				// Triangle indices restart at 0 for each chunk, matching the chunk-local vertex
 				// arrays; this relies on tris holding 0,1,2,... as set up by InitializeMeshes.
 				newTris[j] = triArray[j];
-				newVertice[j] = vertArray[j+extraferi];
+				newVertice[j] = vertArray[j+allSoFar];
 				if ( uvArray != null )
 				{
-					newUvs[j] = uvArray[j+extraferi];
+					newUvs[j] = uvArray[j+allSoFar];
 				}
-				newNormals[j] = normalArray[j+extraferi];
-				newColours[j] = colourArray[j+extraferi];
+				newNormals[j] = normalArray[j+allSoFar];
+				newColours[j] = colourArray[j+allSoFar];
 			}
 			
 			splitMeshes[i] = new UnityEngine.Mesh ();
@@ -967,7 +967,7 @@ public class ModelTexture : MonoBehaviour
 			splitMeshes[i].colors = newColours;
 			splitMeshes[i].triangles = newTris;
 			
-			extraferi += 65001;
+			allSoFar += 65001;
 		
 		}
 		

@@ -24,7 +24,7 @@ public class OBJ : MonoBehaviour {
 	public bool flipZ;
 	
 	GeometryBuffer buffer;
-	int triCount;
+	int vertCount;
 	
 	public Material theMat;
 	
@@ -47,7 +47,7 @@ public class OBJ : MonoBehaviour {
 	
 	public void Load( string path ){
 		
-		triCount = 0;
+		vertCount = 0;
 		foreach( Transform t in transform){
 			// Destroy takes effect at the end of the frame, so the old children still exist while
 			// the new ones are built.
@@ -196,7 +196,7 @@ public class OBJ : MonoBehaviour {
 
 						buffer.PushFace(fi);
 						// Counted once per corner, so this grows by 3 for each triangle.
-						triCount++;
+						vertCount++;
 						
 						
 						theOrder = i+1;  // this corrects clockwise / anti clockwise. Normals will still be different, as they are not inverted.
@@ -217,7 +217,7 @@ public class OBJ : MonoBehaviour {
 						}
 						
 						buffer.PushFace(fi);
-						triCount++;
+						vertCount++;
 						
 						
 						theOrder = i+2; // this corrects clockwise / anti clockwise. Normals will still be different, as they are not inverted.
@@ -239,14 +239,14 @@ public class OBJ : MonoBehaviour {
 						}
 						
 						buffer.PushFace(fi);	
-						triCount++;
+						vertCount++;
 					
 					}
 					break;
 			}
 		}
 		
-		print ("VERTCOUNT :"+triCount);
+		print ("VERTCOUNT :"+vertCount);
 		
 	}
 	

@@ -14,7 +14,7 @@ public class ObjectLoadDialog : MonoBehaviour {
 	public string directoryPath = string.Empty;
 	private string currentDirectory = "C:\\"; // current directory that we're browsing
 	private string[] rootDirectories; // A:\\ etc  - valid root volumes on this machine
-	private string[] objFiles;
+	private string[] objExtensions;
 	
 	public bool allowContinue = false;
 	private SettingsControl settingsScript; // reference to the settings object 
@@ -46,12 +46,12 @@ public class ObjectLoadDialog : MonoBehaviour {
 		files = FileStuff.GetFiles(currentDirectory);
 		
 		// Both cases are listed so ".OBJ" and ".obj" files are both kept.
-		objFiles = new string[2];
+		objExtensions = new string[2];
 		
-		objFiles[0] = "OBJ";
-		objFiles[1] = "obj";
+		objExtensions[0] = "OBJ";
+		objExtensions[1] = "obj";
 		
-		files = FileStuff.CullByExtension( files, objFiles ); // leave only OBJ files
+		files = FileStuff.CullByExtension( files, objExtensions ); // leave only OBJ files
 	
 		shortdirs = FileStuff.shortenPaths(dirs);
 		shortfiles= FileStuff.shortenPaths(files);
@@ -141,7 +141,7 @@ public class ObjectLoadDialog : MonoBehaviour {
 			if( GUI.Button( new Rect( areaW-rootDirectories.Length*40+m*40 , 0, 40, 20 ), rootDirectories[m] ) ){
 				currentDirectory = rootDirectories[m];
 				files = FileStuff.GetFiles(currentDirectory) ;
-				files = FileStuff.CullByExtension( files, objFiles );
+				files = FileStuff.CullByExtension( files, objExtensions );
 				dirs = FileStuff.GetDirectories(currentDirectory);
 				shortdirs = FileStuff.shortenPaths(dirs);
 				shortfiles= FileStuff.shortenPaths(files);
@@ -165,7 +165,7 @@ public class ObjectLoadDialog : MonoBehaviour {
 		
 		if( GUI.Button( new Rect( 0, 0, 150,20 ), "Refresh directory" ) ){
 			files = FileStuff.GetFiles(currentDirectory);
-			files = FileStuff.CullByExtension( files, objFiles );
+			files = FileStuff.CullByExtension( files, objExtensions );
 			dirs = FileStuff.GetDirectories(currentDirectory);
 			shortdirs = FileStuff.shortenPaths(dirs);
 			shortfiles= FileStuff.shortenPaths(files);
@@ -173,7 +173,7 @@ public class ObjectLoadDialog : MonoBehaviour {
 		if( GUI.Button( new Rect( 0, 20, 150,20 ), "Go up a directory" ) ){
 			currentDirectory = FileStuff.GetParentDirectory(currentDirectory) ;
 			files = FileStuff.GetFiles(currentDirectory) ;
-			files = FileStuff.CullByExtension( files, objFiles );
+			files = FileStuff.CullByExtension( files, objExtensions );
 			dirs = FileStuff.GetDirectories(currentDirectory);
 			shortdirs = FileStuff.shortenPaths(dirs);
 			shortfiles= FileStuff.shortenPaths(files);
@@ -186,7 +186,7 @@ public class ObjectLoadDialog : MonoBehaviour {
 			if( GUI.Button( new Rect( 0,listIt*20, 60,20 ), "Open" ) ){
 				currentDirectory = dirs[d];
 				files = FileStuff.GetFiles(currentDirectory) ;
-				files = FileStuff.CullByExtension( files, objFiles );
+				files = FileStuff.CullByExtension( files, objExtensions );
 				dirs = FileStuff.GetDirectories(currentDirectory);
 				shortdirs = FileStuff.shortenPaths(dirs);
 			shortfiles= FileStuff.shortenPaths(files);

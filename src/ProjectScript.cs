@@ -746,7 +746,7 @@ public class ProjectScript : MonoBehaviour {
 					}
 				}
 				
-				bool removeThisMesh = false;
+				bool textureChanged = false;
 				// texIndex stays within -1 to refTextures.Length - 1. The buttons are only drawn
 				// when a step stays inside that range. -1 means the composed texture.
 				if(meshScriptList[i].texIndex > -1)
@@ -754,7 +754,7 @@ public class ProjectScript : MonoBehaviour {
 					if(GUI.Button(new Rect(200, 28 + 0 + i * 23, 20, 20), "<"))
 					{
 						meshScriptList[i].texIndex -= 1;
-						removeThisMesh = true;
+						textureChanged = true;
 					}
 				}
 				if(meshScriptList[i].texIndex < texScript.refTextures.Length - 1)
@@ -762,10 +762,10 @@ public class ProjectScript : MonoBehaviour {
 					if(GUI.Button(new Rect(220, 28 + 0 + i * 23, 20, 20), ">"))
 					{
 						meshScriptList[i].texIndex += 1;
-						removeThisMesh = true;
+						textureChanged = true;
 					}
 				}
-				if(removeThisMesh == true)
+				if(textureChanged == true)
 				{
 					//Tex
 					
@@ -794,7 +794,7 @@ public class ProjectScript : MonoBehaviour {
 		{
 			int HEIGHT = 70;
 			
-			int columns = 0;
+			int rows = 0;
 			
 			int guiHeight = 310; //okay this can be bigger, but no smaller than window size
 			//check sizing
@@ -823,12 +823,12 @@ public class ProjectScript : MonoBehaviour {
 					if(i == texScript.currentSnapshot)
 					{
 						GUI.DrawTexture(
-							new Rect(1, columns * HEIGHT - 4, guiWidth, HEIGHT - 2),
+							new Rect(1, rows * HEIGHT - 4, guiWidth, HEIGHT - 2),
 							texBlack);
 					}
 					
 					GUI.DrawTexture(
-						new Rect(5, columns*HEIGHT, HEIGHT - 10, HEIGHT - 10),
+						new Rect(5, rows*HEIGHT, HEIGHT - 10, HEIGHT - 10),
 						texScript.snapshots[i].iconTex);
 					
 					bool viewState = false;
@@ -836,7 +836,7 @@ public class ProjectScript : MonoBehaviour {
 					{
 						viewState = true;
 					}
-					viewState = GUI.Toggle(new Rect(70, columns*HEIGHT, 200, 15), viewState, texScript.snapshots[i].gameObject.name);
+					viewState = GUI.Toggle(new Rect(70, rows*HEIGHT, 200, 15), viewState, texScript.snapshots[i].gameObject.name);
 					//toggle selection
 					if(viewState == true)
 					{
@@ -850,13 +850,13 @@ public class ProjectScript : MonoBehaviour {
 					if(texScript.snapshots.Length > 0)
 					{
 						if(GUI.Button(
-							new Rect(60, columns*HEIGHT + 20, 20, 20),
+							new Rect(60, rows*HEIGHT + 20, 20, 20),
 							"/\\"))
 						{
 							texScript.MoveSnapshotUp(i);
 						}
 						if(GUI.Button(
-							new Rect(60, columns * HEIGHT + 40, 20, 20),
+							new Rect(60, rows * HEIGHT + 40, 20, 20),
 							"\\/"))
 						{
 							texScript.MoveSnapshotDown(i);
@@ -865,7 +865,7 @@ public class ProjectScript : MonoBehaviour {
 					}
 
 					//edit button
-					if (GUI.Button(new Rect(80, columns * HEIGHT + 20, 80, 20), "Edit"))
+					if (GUI.Button(new Rect(80, rows * HEIGHT + 20, 80, 20), "Edit"))
 					{
 						// The UV layout for this snapshot must exist before the file is written
 						// and the editor opened, because the reload in WaitForRequest textures the
@@ -882,7 +882,7 @@ public class ProjectScript : MonoBehaviour {
 						OpenImageEditor();
 					}
 
-					if (GUI.Button(new Rect(80, columns * HEIGHT + 40, 80, 20), "Copy View"))
+					if (GUI.Button(new Rect(80, rows * HEIGHT + 40, 80, 20), "Copy View"))
 					{
 						ortho = texScript.snapshots[i].ortho;
 						fov = texScript.snapshots[i].fov;
@@ -899,27 +899,27 @@ public class ProjectScript : MonoBehaviour {
 					{
 						visibilityText = "Unhide";
 					}
-					if (GUI.Button(new Rect(160, columns * HEIGHT + 20, 80, 20), visibilityText))
+					if (GUI.Button(new Rect(160, rows * HEIGHT + 20, 80, 20), visibilityText))
 					{
 						texScript.HideSnapshot(i);
 					}
 
 					//remove
-					if (GUI.Button(new Rect(160, columns * HEIGHT + 40, 80, 20), "Delete"))
+					if (GUI.Button(new Rect(160, rows * HEIGHT + 40, 80, 20), "Delete"))
 					{
 						texScript.RemoveSnapshot(i, true);
 					}
 					
-					columns ++;
+					rows ++;
 				}
 			}
 			
 			//add mesh option
 			GUI.DrawTexture(
-				new Rect(5, columns*HEIGHT, 60, 60),
+				new Rect(5, rows*HEIGHT, 60, 60),
 				texScript.baseIcon);
 			
-			GUI.Label(new Rect(70, columns*HEIGHT, 200, 40), "Base Texture");
+			GUI.Label(new Rect(70, rows*HEIGHT, 200, 40), "Base Texture");
 			
 			bool NoSnapshots = false;
 			if(texScript.snapshots != null)
@@ -937,7 +937,7 @@ public class ProjectScript : MonoBehaviour {
 			if(NoSnapshots == true)
 			{
 				if (GUI.Button(
-					new Rect(70, columns*HEIGHT + 20, 80, 20),
+					new Rect(70, rows*HEIGHT + 20, 80, 20),
 					"Change"))
 				{
 					Application.LoadLevel("texLoad");
@@ -959,31 +959,31 @@ public class ProjectScript : MonoBehaviour {
 					new Rect(2, 10, guiWidth - 4, 25),
 					texScript.snapshots[texScript.currentSnapshot].gameObject.name);
 				
-				bool prevOcclude = texScript.snapshots[texScript.currentSnapshot].occlude;
+				bool prevToggle = texScript.snapshots[texScript.currentSnapshot].occlude;
 				texScript.snapshots[texScript.currentSnapshot].occlude = GUI.Toggle(
 					new Rect(2, 40, guiWidth * 0.5f - 4, 15),
 					texScript.snapshots[texScript.currentSnapshot].occlude,
 					"Occlude Geometry");
-				if(prevOcclude != texScript.snapshots[texScript.currentSnapshot].occlude)
+				if(prevToggle != texScript.snapshots[texScript.currentSnapshot].occlude)
 				{
 					texScript.BuildSnapshots(texScript.currentSnapshot);
 				}
-				prevOcclude = texScript.snapshots[texScript.currentSnapshot].cullBackfaces;
+				prevToggle = texScript.snapshots[texScript.currentSnapshot].cullBackfaces;
 				texScript.snapshots[texScript.currentSnapshot].cullBackfaces = GUI.Toggle(
 					new Rect(guiWidth * 0.5f, 40, 200, 15),
 					texScript.snapshots[texScript.currentSnapshot].cullBackfaces,
 					"Cull Backfaces");
-				if(prevOcclude != texScript.snapshots[texScript.currentSnapshot].cullBackfaces)
+				if(prevToggle != texScript.snapshots[texScript.currentSnapshot].cullBackfaces)
 				{
 					texScript.BuildSnapshots(texScript.currentSnapshot);
 				}
 				
-				prevOcclude = texScript.snapshots[texScript.currentSnapshot].cullDepth;
+				prevToggle = texScript.snapshots[texScript.currentSnapshot].cullDepth;
 				texScript.snapshots[texScript.currentSnapshot].cullDepth = GUI.Toggle(
 					new Rect(2, 60, 200, 15),
 					texScript.snapshots[texScript.currentSnapshot].cullDepth,
 					"Cull Depth");
-				if(prevOcclude != texScript.snapshots[texScript.currentSnapshot].cullDepth)
+				if(prevToggle != texScript.snapshots[texScript.currentSnapshot].cullDepth)
 				{
 					texScript.BuildSnapshots(texScript.currentSnapshot);
 				}
@@ -1025,12 +1025,12 @@ public class ProjectScript : MonoBehaviour {
 					new Rect(grad2_x, 115, grad3_x, 5),
 					texGrad);
 				
-				prevOcclude = texScript.snapshots[texScript.currentSnapshot].cullNormals;
+				prevToggle = texScript.snapshots[texScript.currentSnapshot].cullNormals;
 				texScript.snapshots[texScript.currentSnapshot].cullNormals = GUI.Toggle(
 					new Rect(2, 130, 200, 15),
 					texScript.snapshots[texScript.currentSnapshot].cullNormals,
 					"Cull Normal");
-				if(prevOcclude != texScript.snapshots[texScript.currentSnapshot].cullNormals)
+				if(prevToggle != texScript.snapshots[texScript.currentSnapshot].cullNormals)
 				{
 					texScript.BuildSnapshots(texScript.currentSnapshot);
 				}

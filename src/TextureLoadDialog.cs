@@ -14,7 +14,7 @@ public class TextureLoadDialog : MonoBehaviour {
 	private string[] shortdirs;
 	private string[] shortfiles;
 	private string[] rootDirectories;
-	private string[] objFiles;
+	private string[] imageExtensions;
 	private Vector2 dirScroll = new Vector2(0.0f, 0.0f);
 	private string theMessage = string.Empty;
 	public bool allowContinue = true;
@@ -33,15 +33,15 @@ public class TextureLoadDialog : MonoBehaviour {
 		dirs = FileStuff.GetDirectories (currentDirectory);
 		files = FileStuff.GetFiles (currentDirectory);
 		// Extension filter is case-sensitive, so both letter cases are listed.
-		objFiles = new string[6];
-		objFiles[0] = "png";
-		objFiles[1] = "PNG";
-		objFiles[2] = "jpg";
-		objFiles[3] = "JPG";
-		objFiles[4] = "jpeg";
-		objFiles[5] = "JPEG";
+		imageExtensions = new string[6];
+		imageExtensions[0] = "png";
+		imageExtensions[1] = "PNG";
+		imageExtensions[2] = "jpg";
+		imageExtensions[3] = "JPG";
+		imageExtensions[4] = "jpeg";
+		imageExtensions[5] = "JPEG";
 
-		files = FileStuff.CullByExtension(files,objFiles);
+		files = FileStuff.CullByExtension(files,imageExtensions);
 
 		shortdirs = FileStuff.shortenPaths(dirs);
 		shortfiles = FileStuff.shortenPaths(files);
@@ -107,7 +107,7 @@ public class TextureLoadDialog : MonoBehaviour {
 			if(GUI.Button(new Rect(backColW-rootDirectories.Length*40+i*40, 0, 40, 20), rootDirectories[i])) {
 				currentDirectory = rootDirectories[i];
 				files = FileStuff.GetFiles(currentDirectory);
-				files = FileStuff.CullByExtension(files,objFiles);
+				files = FileStuff.CullByExtension(files,imageExtensions);
 				dirs = FileStuff.GetDirectories(currentDirectory);
 				shortdirs = FileStuff.shortenPaths(dirs);
 				shortfiles = FileStuff.shortenPaths(files);
@@ -124,10 +124,10 @@ public class TextureLoadDialog : MonoBehaviour {
 		dirScroll = GUI.BeginScrollView(new Rect(0, 20, backColW, backColH-20), dirScroll, new Rect(0, 0, backColW-20, (dirs.Length+files.Length)*20+40));
 		// Rows are counted in 20 px units, starting at 2 because the Refresh and Go up buttons
 		// take the first two rows.
-		int buttonHeight = 2;
+		int listIt = 2;
 		if(GUI.Button(new Rect(0,0,150,20), "Refresh directory")) {
 			files = FileStuff.GetFiles(currentDirectory);
-			files = FileStuff.CullByExtension(files,objFiles);
+			files = FileStuff.CullByExtension(files,imageExtensions);
 			dirs = FileStuff.GetDirectories(currentDirectory);
 			shortdirs = FileStuff.shortenPaths(dirs);
 			shortfiles = FileStuff.shortenPaths(files);
@@ -135,28 +135,28 @@ public class TextureLoadDialog : MonoBehaviour {
 		if(GUI.Button(new Rect(0,20,150,20), "Go up a directory")) {
 			currentDirectory = FileStuff.GetParentDirectory(currentDirectory);
 			files = FileStuff.GetFiles(currentDirectory);
-			files = FileStuff.CullByExtension(files,objFiles);
+			files = FileStuff.CullByExtension(files,imageExtensions);
 			dirs = FileStuff.GetDirectories(currentDirectory);
 			shortdirs = FileStuff.shortenPaths(dirs);
 			shortfiles = FileStuff.shortenPaths(files);
 		}
 		
 		for(int i=0;i<dirs.Length;i++) {
-			GUI.Label(new Rect(70,buttonHeight*20,420,20),"\\"+shortdirs[i]);
-			if(GUI.Button(new Rect(0,buttonHeight*20,60,20), "Open")) {
+			GUI.Label(new Rect(70,listIt*20,420,20),"\\"+shortdirs[i]);
+			if(GUI.Button(new Rect(0,listIt*20,60,20), "Open")) {
 				// dirs is replaced during the loop, so later iterations this frame read the new
 				// arrays; shortdirs is rebuilt alongside so indexes stay matched.
 				currentDirectory = dirs[i];
 				files = FileStuff.GetFiles(currentDirectory);
-				files = FileStuff.CullByExtension(files,objFiles);
+				files = FileStuff.CullByExtension(files,imageExtensions);
 				dirs = FileStuff.GetDirectories(currentDirectory);
 				shortdirs = FileStuff.shortenPaths(dirs);
 				shortfiles = FileStuff.shortenPaths(files);
 			}
-			buttonHeight++;
+			listIt++;
 		}
 		for(int i=0;i<files.Length;i++) {
-			if(GUI.Button(new Rect(0,buttonHeight*20,40,20), "Load")) {
+			if(GUI.Button(new Rect(0,listIt*20,40,20), "Load")) {
 				texLoader.texPath = files[i];
 				if(!loadingNormals)
 					texLoader.Load(texLoader.texPath);
@@ -167,15 +167,15 @@ public class TextureLoadDialog : MonoBehaviour {
 			// Reference loading is offered only for pro users and only while not choosing a normal
 			// map; the label shifts right to make room.
 			if(settingsScript.isPro && !loadingNormals) {
-				if(GUI.Button(new Rect(40,buttonHeight*20,80,20), "Reference")) {
+				if(GUI.Button(new Rect(40,listIt*20,80,20), "Reference")) {
 					texLoader.texPath = files[i];
 					texLoader.LoadReference(texLoader.texPath, shortfiles[i]);
 				}
-				GUI.Label(new Rect(130,buttonHeight*20,440,20),shortfiles[i]);
+				GUI.Label(new Rect(130,listIt*20,440,20),shortfiles[i]);
 			} else {
-				GUI.Label(new Rect(50,buttonHeight*20,440,20),shortfiles[i]);
+				GUI.Label(new Rect(50,listIt*20,440,20),shortfiles[i]);
 			}
-			buttonHeight++;
+			listIt++;
 		}
 		GUI.EndScrollView();
 		
