@@ -145,7 +145,6 @@ namespace UnityEngine
 
 	public static class Mathf
 	{
-		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 		public static float Round(float f) { return (float)Math.Round(f); }
 	}
 }

@@ -88,7 +88,6 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		public Texture mainTexture;
-		public Texture bumpMap;
 
 		public Material(string name) { this.name = name; }
 
@@ -96,13 +95,9 @@ namespace UnityEngine
 		{
 			name = source.name;
 			mainTexture = source.mainTexture;
-			bumpMap = source.bumpMap;
 		}
 
-		/// <summary>Only "_BumpMap" is held beside the main texture.</summary>
-		public void SetTexture(string property, Texture texture)
-		{
-			if (property == "_BumpMap") bumpMap = texture;
-		}
+		/// <summary>Nothing is drawn, so no texture but the main one is kept.</summary>
+		public void SetTexture(string property, Texture texture) { }
 	}
 }
